@@ -1,0 +1,48 @@
+using Scada;
+using System.IO;
+using System.Text;
+
+namespace Scada.AutoReport.Config.Code
+{
+
+	internal static class AppPhrases
+	{
+		
+		public static string InvalidFileNameChars{get; private set;}
+		public static string TaskNameNotUnique {get; private set;}
+		public static string ReportNameNotUnique {get; private set;}
+		public static string NameEmpty {get; private set;}
+
+		/// <summary>
+		/// Must run before the controls load, because they read InvalidFileNameChars for their
+		/// tooltips.
+		/// </summary>
+		public static void Init()
+		{
+			Localization.Dict dict = Localization.GetDictionary("Scada.AutoReport.Config.UI");
+			InvalidFileNameChars = dict.GetPhrase("InvalidFileNameChars", InvalidFileNameChars);
+			// The phrase is treated as a format string whose {0} receives the invalid characters;
+			// control characters below space are left out, since they cannot be shown.
+			if (!string.IsNullOrEmpty(InvalidFileNameChars))
+			{
+				StringBuilder stringBuilder = new StringBuilder();
+				char[] invalidFileNameChars = Path.GetInvalidFileNameChars();
+				for (int i = 0; i < invalidFileNameChars.Length; i++)
+				{
+					char c = invalidFileNameChars[i];
+					if (c >= ' ')
+					{
+						stringBuilder.Append(" ").Append(c);
+					}
+				}
+				// For example, the characters < and > give " < >", so a phrase "Invalid: {0}"
+				// becomes "Invalid:  < >".
+				InvalidFileNameChars = string.Format(InvalidFileNameChars, stringBuilder);
+			}
+			Localization.Dict dict2 = Localization.GetDictionary("Scada.AutoReport.Config.UI.FrmMain");
+			TaskNameNotUnique = dict2.GetPhrase("TaskNameNotUnique", TaskNameNotUnique);
+			ReportNameNotUnique = dict2.GetPhrase("ReportNameNotUnique", ReportNameNotUnique);
+			NameEmpty = dict2.GetPhrase("InvalidFileNameEmpty", NameEmpty);
+		}
+	}
+}
