@@ -20,6 +20,7 @@ using System.Runtime.InteropServices;
 
 // Следующий GUID предназначен для идентификатора библиотеки типов, если этот проект был представлен для COM
 [assembly: Guid("622db6f6-36ea-40c5-87b2-a3216d2d5919")]
+[assembly: InternalsVisibleTo("Tests")]
 
 // Сведения о версии сборки состоят из следующих четырех значений:
 //

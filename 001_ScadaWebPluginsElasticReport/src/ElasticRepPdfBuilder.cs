@@ -1,6 +1,6 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
 using Scada.Client;
 using Scada.Web.Plugins.ElasticReport.Config;
 using Scada.Web.Plugins.ElasticReport.Model.Builder;
@@ -9,9 +9,9 @@ using System;
 using System.IO;
 
 using Row = Scada.Web.Plugins.ElasticReport.Model.Document.Row;
-using Section = MigraDoc.DocumentObjectModel.Section;
-using Table = MigraDoc.DocumentObjectModel.Tables.Table;
-using Column = MigraDoc.DocumentObjectModel.Tables.Column;
+using Section = MigraDocCore.DocumentObjectModel.Section;
+using Table = MigraDocCore.DocumentObjectModel.Tables.Table;
+using Column = MigraDocCore.DocumentObjectModel.Tables.Column;
 
 namespace Scada.Web.Plugins.ElasticReport
 {

@@ -1,10 +1,10 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Xml;
-using Table = MigraDoc.DocumentObjectModel.Tables.Table;
+using Table = MigraDocCore.DocumentObjectModel.Tables.Table;
 
 namespace Scada.Web.Plugins.ElasticReport
 {
@@ -103,7 +103,7 @@ namespace Scada.Web.Plugins.ElasticReport
         /// <summary>
         /// Loads the font from the xml node.
         /// </summary>
-        protected void LoadFont(XmlNode xmlNode, MigraDoc.DocumentObjectModel.Font font)
+        protected void LoadFont(XmlNode xmlNode, MigraDocCore.DocumentObjectModel.Font font)
         {
             // An empty or absent child leaves that font property as it is. bool.Parse accepts
             // "true" or "false" in any case, while Underline must name a member with exact case. A

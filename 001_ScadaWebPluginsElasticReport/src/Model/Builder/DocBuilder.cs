@@ -40,7 +40,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
             // A missing heading is treated as empty so the period alone becomes the heading.
             string result = docContext.SheetOptions.Heading ?? "";
 
-            if (docContext.SheetOptions.PeriodUnit == ElasticRepConfig.PeriodUnit.Nothing)
+            if (docContext.SheetOptions.PeriodUnit == ElasticRepConfig.PeriodUnit.None)
             {
                 return result;
             }
@@ -76,7 +76,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         {
             string genDTStr = PlgPhrases.Generated + docContext.GenDT.ToLocalizedString();
 
-            if (docContext.SheetOptions.PeriodUnit == ElasticRepConfig.PeriodUnit.Nothing)
+            if (docContext.SheetOptions.PeriodUnit == ElasticRepConfig.PeriodUnit.None)
             {
                 return genDTStr;
             }

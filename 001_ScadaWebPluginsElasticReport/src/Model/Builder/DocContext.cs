@@ -131,7 +131,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         {
             // One slot per calendar day touched by the period, e.g. 1 Mar 10:00 to 3 Mar 10:00
             // gives 3 slots.
-            int cacheLen = SheetOptions.PeriodUnit == ElasticRepConfig.PeriodUnit.Nothing ? 
+            int cacheLen = SheetOptions.PeriodUnit == ElasticRepConfig.PeriodUnit.None ? 
                 0 : (int)(WorkEndDT.Date - WorkStartDT.Date).TotalDays + 1;
             HourTableCache = new SrezTableLight[cacheLen];
         }

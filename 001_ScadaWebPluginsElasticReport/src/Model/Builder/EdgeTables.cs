@@ -55,7 +55,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
             LastHourTable = null;
             LastHourTable2 = null;
 
-            if (docContext.SheetOptions.PeriodUnit != ElasticRepConfig.PeriodUnit.Nothing)
+            if (docContext.SheetOptions.PeriodUnit != ElasticRepConfig.PeriodUnit.None)
             {
                 // Both start and end tables come from the document cache, so they are null when
                 // their day falls outside the cached days.
