@@ -129,7 +129,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
                     // table; earlier hours find the next hour in the same table.
                     SrezTableLight nextHourTable = hour < 23
                         ? hourTable
-                        : docContext.GetHourTable(curDate.AddHours(1), dataAccess);
+                        : docContext.GetHourTable(curDate.AddDays(1), dataAccess);
 
                     // cachedCnlVal is passed by reference so a difference can carry from one hour
                     // to the next and, through the section context, across rows.
