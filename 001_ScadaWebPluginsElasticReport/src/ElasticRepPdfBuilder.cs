@@ -301,6 +301,7 @@ namespace Scada.Web.Plugins.ElasticReport
         {
             // Missing fonts are reported before any data is read or any document is built.
             CheckFontOnLinux();
+            PdfFontResolver.Register(FontName);
 
             Document migraDoc = new Document();
             DefineStyles(migraDoc, templateDir);
