@@ -52,9 +52,14 @@ namespace Utils
             if (string.IsNullOrEmpty(FileName))
                 return;
 
+            byte[] bytes = Encoding.GetBytes(line + Environment.NewLine);
+
             lock (writeLock)
             {
-                File.AppendAllText(FileName, line + Environment.NewLine, Encoding);
+                using (FileStream stream = new FileStream(FileName, FileMode.Append, FileAccess.Write, FileShare.ReadWrite))
+                {
+                    stream.Write(bytes, 0, bytes.Length);
+                }
             }
         }
 
