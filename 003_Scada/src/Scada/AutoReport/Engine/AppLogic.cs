@@ -306,7 +306,7 @@ namespace Scada.AutoReport.Engine
             switch (reportConfig.OutputFormat)
             {
                 case ReportFormat.Excel2007:
-                    sb.Append(".xml ");
+                    sb.Append(".xml");
                     break;
                 case ReportFormat.PDF:
                     sb.Append(".pdf");
