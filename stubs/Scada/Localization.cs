@@ -16,13 +16,10 @@ namespace Scada
         /// </summary>
         public class Dict
         {
-            public Dict(string key)
+            public Dict()
             {
-                Key = key;
                 Phrases = new Dictionary<string, string>();
             }
-
-            public string Key { get; private set; }
 
             public Dictionary<string, string> Phrases { get; private set; }
 
@@ -66,7 +63,7 @@ namespace Scada
         {
             lock (Dictionaries)
             {
-                return Dictionaries.TryGetValue(key, out Dict dict) ? dict : new Dict(key);
+                return Dictionaries.TryGetValue(key, out Dict dict) ? dict : new Dict();
             }
         }
 
@@ -91,7 +88,7 @@ namespace Scada
                     {
                         string key = dictElem.GetAttribute("key");
                         if (!Dictionaries.TryGetValue(key, out Dict dict))
-                            Dictionaries[key] = dict = new Dict(key);
+                            Dictionaries[key] = dict = new Dict();
 
                         foreach (XmlElement phraseElem in dictElem.SelectNodes("Phrase"))
                             dict.Phrases[phraseElem.GetAttribute("key")] = phraseElem.InnerText;

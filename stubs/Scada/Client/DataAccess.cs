@@ -80,7 +80,6 @@ namespace Scada.Client
                 .FirstOrDefault(r => r[0] == cnlNum.ToString(CultureInfo.InvariantCulture));
             return rec == null ? null : new InCnlProps
             {
-                CnlNum = cnlNum,
                 CnlName = rec.Length > 1 ? rec[1] : "",
                 DecDigits = rec.Length > 2 && rec[2] != "" ? int.Parse(rec[2]) : 3,
                 UnitName = rec.Length > 3 ? rec[3] : ""
@@ -107,7 +106,6 @@ namespace Scada.Client
                 .FirstOrDefault(r => r[0] == uiObjID.ToString(CultureInfo.InvariantCulture));
             return rec == null ? null : new UiObjProps
             {
-                UiObjID = uiObjID,
                 Path = rec[1],
                 Title = rec.Length > 2 ? rec[2] : ""
             };

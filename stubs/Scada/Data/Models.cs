@@ -6,8 +6,6 @@ namespace Scada.Data.Models
 {
     public class InCnlProps
     {
-        public int CnlNum { get; set; }
-
         public string CnlName { get; set; }
 
         public int DecDigits { get; set; }
@@ -17,8 +15,6 @@ namespace Scada.Data.Models
 
     public class UiObjProps
     {
-        public int UiObjID { get; set; }
-
         public string Path { get; set; }
 
         public string Title { get; set; }
@@ -26,15 +22,12 @@ namespace Scada.Data.Models
 
     public class EntityRights
     {
-        public EntityRights(bool viewRight, bool controlRight)
+        public EntityRights(bool viewRight)
         {
             ViewRight = viewRight;
-            ControlRight = controlRight;
         }
 
         public bool ViewRight { get; private set; }
-
-        public bool ControlRight { get; private set; }
     }
 
     public class Command
@@ -46,8 +39,6 @@ namespace Scada.Data.Models
         public int CmdNum { get; set; }
 
         public double CmdVal { get; set; }
-
-        public byte[] CmdData { get; set; }
 
         public static byte[] StrToCmdData(string s)
         {
@@ -63,8 +54,6 @@ namespace Scada.Data.Configuration
         public static class CmdTypes
         {
             public const int Standard = 0;
-            public const int Binary = 1;
-            public const int Request = 2;
         }
     }
 }

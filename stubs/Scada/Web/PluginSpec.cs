@@ -85,8 +85,6 @@ namespace Scada.Web.Shell
 
     public class ReportItem
     {
-        public int UiObjID { get; set; }
-
         public string Text { get; set; }
 
         public string Path { get; set; }

@@ -18,7 +18,7 @@ namespace Scada.Web
 
         public EntityRights GetUiObjRights(int uiObjID)
         {
-            return new EntityRights(ViewRight, false);
+            return new EntityRights(ViewRight);
         }
     }
 
@@ -31,7 +31,7 @@ namespace Scada.Web
             if (props == null && throwOnFail)
                 throw new ScadaException(CommonPhrases.NoRights);
 
-            return props == null ? null : new ReportItem { UiObjID = reportID, Text = props.Title, Path = props.Path };
+            return props == null ? null : new ReportItem { Text = props.Title, Path = props.Path };
         }
     }
 
