@@ -2,10 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using Scada.Client;
 using Scada.Web.Plugins.ElasticReport;
 using Scada.Web.Plugins.ElasticReport.Config;
-using Utils;
 using Xunit;
 
 namespace Tests
@@ -14,20 +12,11 @@ namespace Tests
     {
         private const string Ns = "urn:schemas-microsoft-com:office:spreadsheet";
 
-        private static ElasticRepConfig LoadSampleConfig(ServerComm serverComm)
-        {
-            ElasticRepConfig config = new ElasticRepConfig();
-            Assert.True(serverComm.ReceiveUiObj("Reports/ElasticRep1.xml", config));
-            return config;
-        }
-
         private static byte[] Make(string templateDir)
         {
             TestEnv.Init();
-            TestEnv.UseSampleData();
-            ServerComm serverComm = new ServerComm(new CommSettings(), new LogStub());
-            ElasticRepExcelBuilder builder = new ElasticRepExcelBuilder(new DataAccess(new DataCache(serverComm, new LogStub()), new LogStub()));
-            builder.SetParams(LoadSampleConfig(serverComm), new DateTime(2026, 12, 1), new DateTime(2026, 12, 3));
+            ElasticRepExcelBuilder builder = new ElasticRepExcelBuilder(TestEnv.SampleData(out _, out ElasticRepConfig config));
+            builder.SetParams(config, new DateTime(2026, 12, 1), new DateTime(2026, 12, 3));
 
             using (MemoryStream stream = new MemoryStream())
             {

@@ -9,7 +9,6 @@ using Scada.Web.Plugins.ElasticReport;
 using Scada.Web.Plugins.ElasticReport.Config;
 using Scada.Web.Plugins.ElasticReport.Model.Builder;
 using Scada.Web.Plugins.ElasticReport.Model.Document;
-using Utils;
 using Xunit;
 
 namespace Tests
@@ -22,9 +21,7 @@ namespace Tests
         public HtmlReportTests()
         {
             TestEnv.Init();
-            TestEnv.UseSampleData();
-            serverComm = new ServerComm(new CommSettings(), new LogStub());
-            dataAccess = new DataAccess(new DataCache(serverComm, new LogStub()), new LogStub());
+            dataAccess = TestEnv.SampleData(out serverComm, out _);
         }
 
         private static string Row(params string[] cells)

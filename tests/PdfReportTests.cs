@@ -5,10 +5,8 @@ using System.Linq;
 using System.Reflection;
 using MigraDocCore.DocumentObjectModel;
 using Scada;
-using Scada.Client;
 using Scada.Web.Plugins.ElasticReport;
 using Scada.Web.Plugins.ElasticReport.Config;
-using Utils;
 using Xunit;
 
 namespace Tests
@@ -20,11 +18,7 @@ namespace Tests
         public PdfReportTests()
         {
             TestEnv.Init();
-            TestEnv.UseSampleData();
-            ServerComm serverComm = new ServerComm(new CommSettings(), new LogStub());
-            ElasticRepConfig config = new ElasticRepConfig();
-            Assert.True(serverComm.ReceiveUiObj("Reports/ElasticRep1.xml", config));
-            builder = new ElasticRepPdfBuilder(new DataAccess(new DataCache(serverComm, new LogStub()), new LogStub()));
+            builder = new ElasticRepPdfBuilder(TestEnv.SampleData(out _, out ElasticRepConfig config));
             builder.SetParams(config, new DateTime(2026, 12, 1), new DateTime(2026, 12, 3));
         }
 

@@ -1,7 +1,10 @@
 using System;
 using System.IO;
 using Scada;
+using Scada.Client;
 using Scada.Web.Plugins.ElasticReport;
+using Scada.Web.Plugins.ElasticReport.Config;
+using Utils;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -34,6 +37,18 @@ namespace Tests
         public static void UseSampleData()
         {
             Environment.SetEnvironmentVariable("SCADA_SERVER_DIR", ServerDataDir);
+        }
+
+        /// <summary>
+        /// Gets the data access to the sample server data, and the sample report configuration.
+        /// </summary>
+        public static DataAccess SampleData(out ServerComm serverComm, out ElasticRepConfig config)
+        {
+            UseSampleData();
+            serverComm = new ServerComm(new CommSettings(), new LogStub());
+            config = new ElasticRepConfig();
+            Assert.True(serverComm.ReceiveUiObj("Reports/ElasticRep1.xml", config));
+            return new DataAccess(new DataCache(serverComm, new LogStub()), new LogStub());
         }
 
         public static string CopyDir(string srcDir, string destDir)
