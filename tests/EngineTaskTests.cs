@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Scada.AutoReport.Config;
 using Scada.AutoReport.Engine;
@@ -59,6 +60,9 @@ namespace Tests
                 }
             }
 
+            /// <summary>
+            /// Waits for the condition, which may read a file the engine is writing.
+            /// </summary>
             public void WaitFor(Func<bool> condition)
             {
                 for (int i = 0; i < 600 && !condition(); i++)
@@ -79,7 +83,6 @@ namespace Tests
             {
                 string outDir = Path.Combine(run.ServerDir, "cmd", "out");
                 run.WaitFor(() => Directory.Exists(outDir) && Directory.GetFiles(outDir).Length > 0);
-                run.WaitFor(() => run.Status.Contains("successful"));
 
                 string zipFileName = Directory.GetFiles(Path.Combine(run.ReportDir, "Daily", DateTime.Now.ToString("yyyy-MM-dd"))).Single();
                 Assert.Matches(@"Daily_\d{4}-\d\d-\d\d_\d\d-\d\d-\d\d\.zip$", zipFileName);
@@ -92,7 +95,7 @@ namespace Tests
 
                 Assert.Equal("operator@localhost;Daily reports;The reports of the day are attached.;\n" + zipFileName,
                     File.ReadAllText(Directory.GetFiles(outDir).Single()));
-                Assert.Matches(@"\[1\] Daily: \d\d/\d\d/\d{4} \d\d:\d\d:\d\d, successful", run.Status);
+                run.WaitFor(() => Regex.IsMatch(run.Status, @"\[1\] Daily: \d\d/\d\d/\d{4} \d\d:\d\d:\d\d, successful"));
             }
         }
 
@@ -106,7 +109,7 @@ namespace Tests
 
                 Assert.Empty(Directory.GetFiles(Path.Combine(run.ServerDir, "cmd", "in")));
                 Assert.False(Directory.Exists(Path.Combine(run.ReportDir, "Daily")));
-                Assert.Contains("[1] Daily: no information", run.Status);
+                run.WaitFor(() => run.Status.Contains("[1] Daily: no information"));
             }
         }
 
