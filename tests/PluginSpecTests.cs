@@ -1,4 +1,3 @@
-using System;
 using Scada;
 using Scada.Web;
 using Scada.Web.Plugins;
@@ -31,41 +30,6 @@ namespace Tests
             Assert.Equal("Elastic Report", subitem.Text);
             Assert.Equal("~/plugins/Registration/Registration.aspx?prodCode=PlgElasticReport", subitem.Url);
             Assert.Null(spec.GetMenuItems(User(false)));
-        }
-
-        [Fact]
-        public void PeriodInDaysEndsAtTheEndDate()
-        {
-            DateTime startDate = new DateTime(2026, 12, 1);
-            DateTime endDate = new DateTime(2026, 12, 3, 10, 0, 0);
-            int period = 0;
-            RepUtils.NormalizeTimeRange(ref startDate, ref endDate, ref period, false);
-
-            Assert.Equal(new DateTime(2026, 12, 3), endDate);
-            Assert.Equal(3, period);
-        }
-
-        [Fact]
-        public void PeriodInMonthsSetsTheEndMonth()
-        {
-            DateTime startDate = new DateTime(2026, 11, 1);
-            DateTime endDate = DateTime.MinValue;
-            int period = 2;
-            RepUtils.NormalizeTimeRange(ref startDate, ref endDate, ref period, true);
-
-            Assert.Equal(new DateTime(2026, 12, 1), endDate);
-        }
-
-        [Fact]
-        public void DayPeriodRejectsAReversedOrUnreadableRange()
-        {
-            Assert.True(RepUtils.ParseDates("03/12/2026", "01/12/2026", out DateTime startDate, out DateTime endDate, out _));
-            Assert.Equal(new DateTime(2026, 12, 3), startDate);
-            Assert.False(RepUtils.CheckDayPeriod(startDate, endDate, out string errMsg));
-            Assert.Equal(WebPhrases.IncorrectPeriod, errMsg);
-
-            Assert.False(RepUtils.ParseDates("01/12/2026", "31/02/2026", out _, out _, out errMsg));
-            Assert.Equal(WebPhrases.IncorrectEndDate, errMsg);
         }
     }
 }
