@@ -67,7 +67,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TemplateWithOneWorksheetIsRefused()
+        public void TemplateWithOneWorksheetIsEnough()
         {
             string templateDir = TestEnv.NewTempDir() + "/";
             XmlDocument template = new XmlDocument();
@@ -76,8 +76,12 @@ namespace Tests
             styles.ParentNode.RemoveChild(styles);
             template.Save(templateDir + "ElasticRepExcel.xml");
 
-            Exception ex = Assert.Throws<Exception>(() => Make(templateDir));
-            Assert.Equal("Incorrect report template", ex.Message);
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.Load(new MemoryStream(Make(templateDir)));
+            XmlNamespaceManager nsm = new XmlNamespaceManager(xmlDoc.NameTable);
+            nsm.AddNamespace("ss", Ns);
+            Assert.Single(xmlDoc.SelectNodes("//ss:Worksheet", nsm));
+            Assert.Equal("Energy report, 01/12/2026 - 03/12/2026", xmlDoc.SelectSingleNode("//ss:Table/ss:Row/ss:Cell", nsm).InnerText);
         }
     }
 }

@@ -61,13 +61,14 @@ namespace Tests
         }
 
         [Fact]
-        public void LaterStyleFileOverridesAndBaseShadingIsTaken()
+        public void LaterStyleFileOverridesAndBaseShadingIsTakenWhenNoneIsOwn()
         {
             string dir = TestEnv.NewTempDir();
             PdfStyles pdfStyles = new PdfStyles();
             pdfStyles.AppendFromFile(WriteStyles(dir, "a.xml",
                 "<Style><Name>base</Name><ParagraphFormat><Shading>0xFF102030</Shading></ParagraphFormat></Style>" +
-                "<Style><Name>cell</Name><BaseStyle>base</BaseStyle><Font><Size>7</Size><Bold>true</Bold></Font></Style>"));
+                "<Style><Name>cell</Name><BaseStyle>base</BaseStyle><Font><Size>7</Size><Bold>true</Bold></Font></Style>" +
+                "<Style><Name>own</Name><BaseStyle>base</BaseStyle><ParagraphFormat><Shading>0xFF405060</Shading></ParagraphFormat></Style>"));
             pdfStyles.AppendFromFile(WriteStyles(dir, "b.xml",
                 "<Style><Name>cell</Name><Font><Size>9</Size></Font></Style>"));
 
@@ -75,6 +76,7 @@ namespace Tests
             Assert.Equal(9, cell.Font.Size.Point);
             Assert.True(cell.Font.Bold);
             Assert.Equal(new Color(0xFF102030).Argb, cell.ParagraphFormat.Shading.Color.Argb);
+            Assert.Equal(new Color(0xFF405060).Argb, pdfStyles.Styles.Single(s => s.Name == "own").ParagraphFormat.Shading.Color.Argb);
         }
 
         [Fact]

@@ -311,8 +311,8 @@ namespace Scada.Web.Plugins.ElasticReport
         protected override void FinalXmlDocProc()
         {
             // The report is written into the first sheet's table. Sheets after the first are
-            // removed at the end, so the template needs at least two.
-            if (workbook.Worksheets.Count < 2 || workbook.Worksheets[0].Table == null)
+            // removed at the end, so the template needs at least one.
+            if (workbook.Worksheets.Count < 1 || workbook.Worksheets[0].Table == null)
                 throw new Exception(WebPhrases.IncorrectRepTemplate);
 
             DocBuilder docBuilder = new DocBuilder(dataAccess);

@@ -222,10 +222,12 @@ namespace Scada.Web.Plugins.ElasticReport
 
                             // accept base style shading
                             Style baseStyle;
-                            // SetStyle copies shading explicitly, so it is resolved here. When the
-                            // base style is already loaded and has a color, that color replaces
-                            // this style's own shading. A base style defined later has no effect.
-                            if (styleDict.TryGetValue(curStyle.BaseStyle, out baseStyle) &&
+                            // SetStyle copies shading explicitly, so it is resolved here. When this
+                            // style has no shading of its own and the base style is already loaded
+                            // with a color, that color is taken. A base style defined later has no
+                            // effect.
+                            if (curStyle.ParagraphFormat.Shading.Color == Color.Empty &&
+                                styleDict.TryGetValue(curStyle.BaseStyle, out baseStyle) &&
                                 baseStyle.ParagraphFormat.Shading.Color != Color.Empty)
                             {
                                 curStyle.ParagraphFormat.Shading.Color = baseStyle.ParagraphFormat.Shading.Color;

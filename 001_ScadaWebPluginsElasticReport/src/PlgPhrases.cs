@@ -141,6 +141,8 @@ namespace Scada.Web.Plugins.ElasticReport
             CaptionCell = Localization.Dict.GetEmptyPhrase("CaptionCell");
             TotalCell = Localization.Dict.GetEmptyPhrase("TotalCell");
             AvgCell = Localization.Dict.GetEmptyPhrase("AvgCell");
+            MinCell = Localization.Dict.GetEmptyPhrase("MinCell");
+            MaxCell = Localization.Dict.GetEmptyPhrase("MaxCell");
             FontNotFoundError = Localization.Dict.GetEmptyPhrase("FontNotFoundError");
             LoadPdfStylesError = Localization.Dict.GetEmptyPhrase("LoadPdfStylesError");
             LoadPdfStyleError = Localization.Dict.GetEmptyPhrase("LoadPdfStyleError");

@@ -74,10 +74,11 @@ namespace Scada.Web.Plugins.ElasticReport.Config
                 }
             }
 
-            // Groups count as present unless there is exactly one unnamed group. An empty Table
-            // gives a count of zero, and zero groups also mean groups are present without indexing
-            // into the list. The list is not cleared first, so loading twice appends groups.
-            Stats.ColumnGroupsPresent = ColumnGroups.Count != 1 || !string.IsNullOrEmpty(ColumnGroups[0].Name);
+            // Groups count as present when there are several, or one with a name. An empty or
+            // missing Table gives none. The list is not cleared first, so loading twice appends
+            // groups.
+            Stats.ColumnGroupsPresent = ColumnGroups.Count > 1 ||
+                ColumnGroups.Count == 1 && !string.IsNullOrEmpty(ColumnGroups[0].Name);
         }
 
 
