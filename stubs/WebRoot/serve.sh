@@ -8,8 +8,8 @@ cd "$(dirname "$0")/../.."
 W=$(mktemp -d)
 mkdir -p "$W/bin" "$W/plugins"
 cp stubs/WebRoot/Web.config "$W/"
-cp 001_ScadaWebPluginsElasticReport/bin/Debug/net48/*.dll "$W/bin/"
-cp -r 001_ScadaWebPluginsElasticReport/plugins/ElasticReport "$W/plugins/"
+cp PlgElasticReport/bin/Debug/net48/*.dll "$W/bin/"
+cp -r PlgElasticReport/plugins/ElasticReport "$W/plugins/"
 cat > "$W/nginx.conf" <<END
 daemon off; pid $W/nginx.pid; error_log stderr; events {}
 http { access_log off; server { listen 127.0.0.1:8089; root $W;
