@@ -19,8 +19,8 @@ namespace Scada.AutoReport.Config.Code
 		/// </summary>
 		public static void Init()
 		{
-			Localization.Dict dict = Localization.GetDictionary("Scada.AutoReport.Config.UI");
-			InvalidFileNameChars = dict.GetPhrase("InvalidFileNameChars", InvalidFileNameChars);
+			Localization.Dict uiDict = Localization.GetDictionary("Scada.AutoReport.Config.UI");
+			InvalidFileNameChars = uiDict.GetPhrase("InvalidFileNameChars", InvalidFileNameChars);
 			// The phrase is treated as a format string whose {0} receives the invalid characters;
 			// control characters below space are left out, since they cannot be shown.
 			if (!string.IsNullOrEmpty(InvalidFileNameChars))
@@ -39,10 +39,10 @@ namespace Scada.AutoReport.Config.Code
 				// becomes "Invalid:  < >".
 				InvalidFileNameChars = string.Format(InvalidFileNameChars, stringBuilder);
 			}
-			Localization.Dict dict2 = Localization.GetDictionary("Scada.AutoReport.Config.UI.FrmMain");
-			TaskNameNotUnique = dict2.GetPhrase("TaskNameNotUnique", TaskNameNotUnique);
-			ReportNameNotUnique = dict2.GetPhrase("ReportNameNotUnique", ReportNameNotUnique);
-			NameEmpty = dict2.GetPhrase("InvalidFileNameEmpty", NameEmpty);
+			Localization.Dict frmMainDict = Localization.GetDictionary("Scada.AutoReport.Config.UI.FrmMain");
+			TaskNameNotUnique = frmMainDict.GetPhrase("TaskNameNotUnique", TaskNameNotUnique);
+			ReportNameNotUnique = frmMainDict.GetPhrase("ReportNameNotUnique", ReportNameNotUnique);
+			NameEmpty = frmMainDict.GetPhrase("InvalidFileNameEmpty", NameEmpty);
 		}
 	}
 }

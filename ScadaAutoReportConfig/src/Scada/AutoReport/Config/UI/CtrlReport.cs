@@ -40,14 +40,13 @@ namespace Scada.AutoReport.Config.UI
 			this.cmbOutPutFormat.Items.Clear();
 			// Combo indexes 0..3 map to ReportType values 1..4; the Report setter and
 			// cmbType_SelectedIndexChanged rely on this order.
-			this.cmbType.Items.Add((ReportType)1);
-			this.cmbType.Items.Add((ReportType)2);
-			this.cmbType.Items.Add((ReportType)3);
-			this.cmbType.Items.Add((ReportType)4);
-			// Index 0 is ReportFormat 1 and index 1 is ReportFormat 2; any other format is shown
-			// as index 0.
-			this.cmbOutPutFormat.Items.Add((ReportFormat)1);
-			this.cmbOutPutFormat.Items.Add((ReportFormat)2);
+			this.cmbType.Items.Add(ReportType.HourData);
+			this.cmbType.Items.Add(ReportType.Events);
+			this.cmbType.Items.Add(ReportType.MinData);
+			this.cmbType.Items.Add(ReportType.Elastic);
+			// Index 0 is Excel2007 and index 1 is PDF; any other format is shown as index 0.
+			this.cmbOutPutFormat.Items.Add(ReportFormat.Excel2007);
+			this.cmbOutPutFormat.Items.Add(ReportFormat.PDF);
 			this.pbInfo.Visible = false;
 		}
 		public ReportConfig Report
@@ -65,16 +64,16 @@ namespace Scada.AutoReport.Config.UI
 					this.report = null;
 					switch (value.ReportType)
 					{
-						case (ReportType)1:
+						case ReportType.HourData:
 							this.cmbType.SelectedIndex = 0;
 							break;
-						case (ReportType)2:
+						case ReportType.Events:
 							this.cmbType.SelectedIndex = 1;
 							break;
-						case (ReportType)3:
+						case ReportType.MinData:
 							this.cmbType.SelectedIndex = 2;
 							break;
-						case (ReportType)4:
+						case ReportType.Elastic:
 							this.cmbType.SelectedIndex = 3;
 							break;
 					}
@@ -82,7 +81,7 @@ namespace Scada.AutoReport.Config.UI
 					this.txtArguments.Text = value.Arguments;
 					// A null value only detaches the control; the fields keep showing the previous
 					// report.
-					if (value.OutputFormat == (ReportFormat)2)
+					if (value.OutputFormat == ReportFormat.PDF)
 					{
 						this.cmbOutPutFormat.SelectedIndex = 1;
 					}
@@ -116,29 +115,29 @@ namespace Scada.AutoReport.Config.UI
 		{
 			if (this.report != null)
 			{
-				string text = "";
+				string arguments = "";
 				switch (this.cmbType.SelectedIndex)
 				{
 					case 0:
-						this.report.ReportType = (ReportType)1;
-						text = "viewID=1&startHour=1&endHour=23";
+						this.report.ReportType = ReportType.HourData;
+						arguments = "viewID=1&startHour=1&endHour=23";
 						break;
 					case 1:
-						this.report.ReportType = (ReportType)2;
-						text = "viewID=1";
+						this.report.ReportType = ReportType.Events;
+						arguments = "viewID=1";
 						break;
 					case 2:
-						this.report.ReportType = (ReportType)3;
-						text = "cnlNums=101,102&title=Test";
+						this.report.ReportType = ReportType.MinData;
+						arguments = "cnlNums=101,102&title=Test";
 						break;
 					case 3:
-						this.report.ReportType = (ReportType)4;
-						text = "reportID=1";
+						this.report.ReportType = ReportType.Elastic;
+						arguments = "reportID=1";
 						break;
 				}
 				// This raises txtArguments_TextChanged, which stores the text and raises
 				// ReportChanged before the call below raises it again.
-				this.txtArguments.Text = text;
+				this.txtArguments.Text = arguments;
 				this.OnReportChanged();
 			}
 		}
@@ -155,9 +154,9 @@ namespace Scada.AutoReport.Config.UI
 				}
 				else
 				{
-					@txtFileNamePrefix.Text = Path.GetInvalidFileNameChars().
-						Aggregate(@txtFileNamePrefix.Text, (@current, @invalid_char) =>
-							@current.Replace(@invalid_char.ToString(), ""));
+					txtFileNamePrefix.Text = Path.GetInvalidFileNameChars().
+						Aggregate(txtFileNamePrefix.Text, (current, invalidChar) =>
+							current.Replace(invalidChar.ToString(), ""));
 				}
 				this.OnReportChanged();
 			}
@@ -165,9 +164,8 @@ namespace Scada.AutoReport.Config.UI
 		private void txtFileNamePrefix_KeyPress(object sender, KeyPressEventArgs e)
 		{
 			char c = e.KeyChar;
-			bool flag = Path.GetInvalidFileNameChars().Contains(c);
 			// Backspace is let through even if it is in the invalid set, so deleting still works.
-			if (flag && c != '\b')
+			if (Path.GetInvalidFileNameChars().Contains(c) && c != '\b')
 			{
 				e.Handled = true;
 				this.pbInfo.Visible = true;
@@ -183,11 +181,11 @@ namespace Scada.AutoReport.Config.UI
 			{
 				if (this.cmbOutPutFormat.SelectedIndex == 1)
 				{
-					this.report.OutputFormat = (ReportFormat)2;
+					this.report.OutputFormat = ReportFormat.PDF;
 				}
 				else
 				{
-					this.report.OutputFormat = (ReportFormat)1;
+					this.report.OutputFormat = ReportFormat.Excel2007;
 				}
 				this.OnReportChanged();
 			}
@@ -215,7 +213,6 @@ namespace Scada.AutoReport.Config.UI
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			System.Windows.Forms.Padding padding = new Padding(10, 3, 10, 10);
 			System.ComponentModel.ComponentResourceManager resources = new ComponentResourceManager(typeof(CtrlReport));
 			this.gbReport = new System.Windows.Forms.GroupBox();
 			this.pbInfo = new System.Windows.Forms.PictureBox();
@@ -248,7 +245,7 @@ namespace Scada.AutoReport.Config.UI
 			this.gbReport.Controls.Add(this.lblType);
 			this.gbReport.Location = new System.Drawing.Point(0, 0);
 			this.gbReport.Name = "gbReport";
-			this.gbReport.Padding = padding;
+			this.gbReport.Padding = new System.Windows.Forms.Padding(10, 3, 10, 10);
 			this.gbReport.Size = new System.Drawing.Size(384, 383);
 			this.gbReport.TabIndex = 15;
 			this.gbReport.TabStop = false;

@@ -48,10 +48,10 @@ namespace Scada.AutoReport.Config.UI
 			this.cmbPeriodUnit.Items.Clear();
 			// Combo indexes equal the enum values, so selections are cast straight to RepStartDate
 			// and RepPeriodUnit.
-			this.cmbStartPeriod.Items.Add((RepStartDate)0);
-			this.cmbStartPeriod.Items.Add((RepStartDate)1);
-			this.cmbPeriodUnit.Items.Add((RepPeriodUnit)0);
-			this.cmbPeriodUnit.Items.Add((RepPeriodUnit)1);
+			this.cmbStartPeriod.Items.Add(RepStartDate.Today);
+			this.cmbStartPeriod.Items.Add(RepStartDate.Yesterday);
+			this.cmbPeriodUnit.Items.Add(RepPeriodUnit.Day);
+			this.cmbPeriodUnit.Items.Add(RepPeriodUnit.Month);
 			this.pbInfo.Visible = false;
 		}
 		public TaskConfig TaskConfig
@@ -105,7 +105,6 @@ namespace Scada.AutoReport.Config.UI
 			this.txtName.Clear();
 			this.txtMailTo.Clear();
 			this.txtMailSubject.Clear();
-			this.txtMailMessage.Clear();
 			this.numPeriod.Value = 1M;
 		}
 		private void txtName_TextChanged(object sender, EventArgs e)
@@ -120,9 +119,9 @@ namespace Scada.AutoReport.Config.UI
 				}
 				else
 				{
-					@txtName.Text = Path.GetInvalidFileNameChars().
-						Aggregate(@txtName.Text, (@current, @invalid_char) =>
-							@current.Replace(@invalid_char.ToString(), ""));
+					txtName.Text = Path.GetInvalidFileNameChars().
+						Aggregate(txtName.Text, (current, invalidChar) =>
+							current.Replace(invalidChar.ToString(), ""));
 				}
 				this.OnTaskChanged();
 			}
@@ -130,8 +129,7 @@ namespace Scada.AutoReport.Config.UI
 		private void txtName_KeyPress(object sender, KeyPressEventArgs e)
 		{
 			char c = e.KeyChar;
-			bool flag = Path.GetInvalidFileNameChars().Contains(c);
-			if (flag && c != '\b')
+			if (Path.GetInvalidFileNameChars().Contains(c) && c != '\b')
 			{
 				e.Handled = true;
 				this.pbInfo.Visible = true;
@@ -206,7 +204,6 @@ namespace Scada.AutoReport.Config.UI
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();
-			System.Windows.Forms.Padding padding2 = new Padding(10, 3, 10, 10);
 			System.ComponentModel.ComponentResourceManager resources = new ComponentResourceManager(typeof(CtrlTask));
 			this.gbTaskInfo = new System.Windows.Forms.GroupBox();
 			this.pbInfo = new System.Windows.Forms.PictureBox();
@@ -253,7 +250,7 @@ namespace Scada.AutoReport.Config.UI
 			this.gbTaskInfo.Controls.Add(this.lblName);
 			this.gbTaskInfo.Location = new System.Drawing.Point(0, 0);
 			this.gbTaskInfo.Name = "gbTaskInfo";
-			this.gbTaskInfo.Padding = padding2;
+			this.gbTaskInfo.Padding = new System.Windows.Forms.Padding(10, 3, 10, 10);
 			this.gbTaskInfo.Size = new System.Drawing.Size(384, 383);
 			this.gbTaskInfo.TabIndex = 4;
 			this.gbTaskInfo.TabStop = false;

@@ -14,8 +14,6 @@ namespace Scada.AutoReport.Config.UI
 		{
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
-			Application.EnableVisualStyles();
-			Application.SetCompatibleTextRenderingDefault(false);
 			Application.Run(new FrmMain());
 		}
 	}
