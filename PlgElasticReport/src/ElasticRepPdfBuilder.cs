@@ -212,7 +212,7 @@ namespace Scada.Web.Plugins.ElasticReport
         /// <summary>
         /// Добавить раздел.
         /// </summary>
-        private void AppendSection(Section migraSection, Web.Plugins.ElasticReport.Model.Document.Section sectionModel)
+        private void AppendSection(Section migraSection, Model.Document.Section sectionModel)
         {
             if (sectionModel.SubheadingVisible)
                 AppendSubheading(migraSection, sectionModel.Subheading);
@@ -315,7 +315,7 @@ namespace Scada.Web.Plugins.ElasticReport
             AppendPageNumbers(migraSection);
             AppendHeading(migraSection, sheetModel.Heading, sheetModel.Info);
 
-            foreach (Web.Plugins.ElasticReport.Model.Document.Section sectionModel in sheetModel.Sections)
+            foreach (Model.Document.Section sectionModel in sheetModel.Sections)
             {
                 AppendSection(migraSection, sectionModel);
             }

@@ -53,10 +53,10 @@ namespace Scada.Web.Plugins.ElasticReport.Config
 
             if (tableNode != null)
             {
-                foreach (XmlElement columnGroupElem in tableNode.SelectNodes("FieldColumn"))
+                foreach (XmlElement fieldColumnElem in tableNode.SelectNodes("FieldColumn"))
                 {
                     FieldColumn fieldColumn = new FieldColumn();
-                    fieldColumn.LoadFromXml(columnGroupElem, Stats);
+                    fieldColumn.LoadFromXml(fieldColumnElem, Stats);
                     FieldColumns.Add(fieldColumn);
                 }
             }
@@ -122,13 +122,13 @@ namespace Scada.Web.Plugins.ElasticReport.Config
                 if (fieldColumnElem.GetAttribute("index") != "")
                     Index = fieldColumnElem.GetAttrAsInt("index", 0);
 
-                XmlNodeList groupElems = fieldColumnElem.SelectNodes("Field");
+                XmlNodeList fieldElems = fieldColumnElem.SelectNodes("Field");
                 Fields.Clear();
 
-                foreach (XmlElement groupElem in groupElems)
+                foreach (XmlElement fieldElem in fieldElems)
                 {
                     Field field = new Field();
-                    field.LoadFromXml(groupElem);
+                    field.LoadFromXml(fieldElem);
                     Fields.Add(field);
                 }
 

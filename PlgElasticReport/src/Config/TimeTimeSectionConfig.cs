@@ -62,8 +62,8 @@ namespace Scada.Web.Plugins.ElasticReport.Config
             {
                 // If Table has no DataItem child this is null and the load call then fails, so a
                 // Table node needs a DataItem.
-                XmlElement dataDataItemElem = tableNode.SelectSingleNode("DataItem") as XmlElement;
-                DataItem.LoadFromXml(dataDataItemElem);
+                XmlElement dataItemElem = tableNode.SelectSingleNode("DataItem") as XmlElement;
+                DataItem.LoadFromXml(dataItemElem);
             }
         }
 

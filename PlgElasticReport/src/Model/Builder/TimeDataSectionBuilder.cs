@@ -143,8 +143,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
                 // Val shows the channel value at the row's time and feeds it into the column
                 // totals.
                 case SectionConfig.CalcType.Val:
-                    SrezTableLight.CnlData cnlData;
-                    cnlData = GetCnlData(curTables, curDT, cnlNum);
+                    SrezTableLight.CnlData cnlData = GetCnlData(curTables, curDT, cnlNum);
                     SetCellData(cell, cnlData, columnTag.CnlProps, invarNum);
                     columnTag.IncTotals(cnlData);
                     break;

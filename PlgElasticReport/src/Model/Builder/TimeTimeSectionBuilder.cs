@@ -66,7 +66,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         /// <summary>
         /// Adds table header to the report.
         /// </summary>
-        protected void AddHeader(Scada.Web.Plugins.ElasticReport.Model.Document.Table table, SectionConfig.DataItem dataItem)
+        protected void AddHeader(Table table, SectionConfig.DataItem dataItem)
         {
             Row headerRow = new Row { Style = "row-hdr" };
             table.Rows.Add(headerRow);
@@ -101,7 +101,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         /// <summary>
         /// Adds table data row to the report.
         /// </summary>
-        protected void AddDataRow(Scada.Web.Plugins.ElasticReport.Model.Document.Table table, DateTime curDate, int startHour, int endHour, 
+        protected void AddDataRow(Table table, DateTime curDate, int startHour, int endHour, 
             SectionConfig.DataItem dataItem, DocContext docContext, SectionContext sectionContext)
         {
             Row dataRow = new Row { Style = "row-def" };
@@ -182,20 +182,20 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         /// <summary>
         /// Adds table total row to the report.
         /// </summary>
-        protected void AddTotalRow(Scada.Web.Plugins.ElasticReport.Model.Document.Table table, 
+        protected void AddTotalRow(Table table, 
             SectionConfig.DataItem dataItem, DocContext docContext, SectionContext sectionContext, 
-            AggregateFunc itemKind, int totalRowCnt)
+            AggregateFunc aggrFunc, int totalRowCnt)
         {
             Row totalRow = new Row { Style = "row-tot" };
             table.Rows.Add(totalRow);
-            Cell hdrCell = new Cell { Text = GetTotalHeaderText(itemKind), Style = "cell-tot-hdr" };
+            Cell hdrCell = new Cell { Text = GetTotalHeaderText(aggrFunc), Style = "cell-tot-hdr" };
             totalRow.Cells.Add(hdrCell);
 
             bool invarNum = docContext.BuildOptions.InvariantNumbers;
             Scada.Data.Models.InCnlProps cnlProps = sectionContext.CnlProps;
             // Each total row sits below the data rows and the earlier total rows. For example,
             // with 31 data rows and one earlier total row the range is R[-32]C:R[-2]C.
-            string colTotal = GetColumnTotalFormula(itemKind, 
+            string colFormula = GetColumnTotalFormula(aggrFunc, 
                 -(sectionContext.DataRowCnt + totalRowCnt), -(totalRowCnt + 1));
 
             for (int hour = 0; hour < 24; hour++)
@@ -203,15 +203,15 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
                 Cell totCell = new Cell { Style = "cell-tot" };
                 totalRow.Cells.Add(totCell);
                 TotalData totals = sectionContext.ColTotals[hour];
-                totCell.Formula = colTotal;
+                totCell.Formula = colFormula;
 
-                if (itemKind == AggregateFunc.Sum)
+                if (aggrFunc == AggregateFunc.Sum)
                     SetSumCellData(totCell, totals, cnlProps, invarNum);
-                else if (itemKind == AggregateFunc.Avg)
+                else if (aggrFunc == AggregateFunc.Avg)
                     SetAvgCellData(totCell, totals, cnlProps, invarNum);
-                else if (itemKind == AggregateFunc.Min)
+                else if (aggrFunc == AggregateFunc.Min)
                     SetMinCellData(totCell, totals, cnlProps, invarNum);
-                else if (itemKind == AggregateFunc.Max)
+                else if (aggrFunc == AggregateFunc.Max)
                     SetMaxCellData(totCell, totals, cnlProps, invarNum);
             }
 
@@ -226,8 +226,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         {
             // DateTime.MinValue plus the hour gives a time-only value for culture-specific
             // short-time formatting, e.g. hour 13 becomes "13:00" or "1:00 PM".
-            DateTime time = DateTime.MinValue;
-            time = time.AddHours(hour);
+            DateTime time = DateTime.MinValue.AddHours(hour);
             return time.ToString("t", Scada.Localization.Culture);
         }
 
@@ -339,14 +338,14 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         /// <summary>
         /// Generates the section using the specified configuration.
         /// </summary>
-        public Scada.Web.Plugins.ElasticReport.Model.Document.Section GenerateSection(
+        public Section GenerateSection(
             TimeTimeSectionConfig sectionConfig, DocContext docContext)
         {
-            Scada.Web.Plugins.ElasticReport.Model.Document.Section section = new Scada.Web.Plugins.ElasticReport.Model.Document.Section();
+            Section section = new Section();
             SectionContext sectionContext = new SectionContext();
             SectionConfig.DataItem dataItem = sectionConfig.DataItem;
             sectionContext.Init(dataItem, dataAccess);
-            Scada.Web.Plugins.ElasticReport.Model.Document.Table table = section.Table;
+            Table table = section.Table;
 
             // header
             AddHeader(table, dataItem);
@@ -368,13 +367,13 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
 
             // total rows
             int itemIndex = 0;
-            foreach (AggregateFunc itemKind in Enum.GetValues(typeof(AggregateFunc)))
+            foreach (AggregateFunc aggrFunc in Enum.GetValues(typeof(AggregateFunc)))
             {
-                if (dataItem.AggrOptions.GetOption(itemKind))
+                if (dataItem.AggrOptions.GetOption(aggrFunc))
                 {
                     // The index counts only the enabled totals, so each total row knows how many
                     // total rows sit above it.
-                    AddTotalRow(table, dataItem, docContext, sectionContext, itemKind, itemIndex++);
+                    AddTotalRow(table, dataItem, docContext, sectionContext, aggrFunc, itemIndex++);
                 }
             }
 

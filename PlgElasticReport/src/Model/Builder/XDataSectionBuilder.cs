@@ -43,11 +43,11 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
                 {
                     foreach (TimeDataSectionConfig.Column columnConfig in columnGroup.Columns)
                     {
-                        ColumnTag columnProps = new ColumnTag();
-                        columnProps.Init(columnConfig, columnGroup, dataAccess);
+                        ColumnTag columnTag = new ColumnTag();
+                        columnTag.Init(columnConfig, columnGroup, dataAccess);
                         // The tag attaches computed properties to the shared config object;
                         // GetColumnStyle and AddTotalRow read it back, so Init must run first.
-                        columnConfig.Tag = columnProps;
+                        columnConfig.Tag = columnTag;
                         ColumnConfigs.Add(columnConfig);
                     }
                 }
@@ -77,11 +77,11 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         /// </summary>
         private string GetColumnStyle(TimeDataSectionConfig.Column columnConfig)
         {
-            ColumnTag columnProps = columnConfig.GetTag<ColumnTag>();
+            ColumnTag columnTag = columnConfig.GetTag<ColumnTag>();
 
-            if (!string.IsNullOrEmpty(columnProps.ColumnStyle))
+            if (!string.IsNullOrEmpty(columnTag.ColumnStyle))
             {
-                return columnProps.ColumnStyle;
+                return columnTag.ColumnStyle;
             }
             else
             {
@@ -92,7 +92,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         /// <summary>
         /// Generates the table header using the specified configuration.
         /// </summary>
-        protected void GenerateHeader(Scada.Web.Plugins.ElasticReport.Model.Document.Table table, Row hdrRow1, Row hdrRow2, 
+        protected void GenerateHeader(Table table, Row hdrRow1, Row hdrRow2, 
             List<TimeDataSectionConfig.ColumnGroup> columnGroups)
         {
             // Starts after any cells already in the first header row, such as the date cell, so
@@ -143,7 +143,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         /// <summary>
         /// Generates the table header using the specified configuration.
         /// </summary>
-        protected void GenerateHeader(Scada.Web.Plugins.ElasticReport.Model.Document.Table table, Row hdrRow, List<TimeDataSectionConfig.Column> columns)
+        protected void GenerateHeader(Table table, Row hdrRow, List<TimeDataSectionConfig.Column> columns)
         {
             foreach (TimeDataSectionConfig.Column columnConfig in columns)
             {
@@ -156,7 +156,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
         /// <summary>
         /// Generates the aggregate row.
         /// </summary>
-        protected void AddTotalRow(Scada.Web.Plugins.ElasticReport.Model.Document.Table table, DocContext docContext, SectionContext sectionContext, 
+        protected void AddTotalRow(Table table, DocContext docContext, SectionContext sectionContext, 
             AggregateFunc aggregateFunc, int totalRowCnt)
         {
             Row totalRow = new Row { Style = "row-tot" };
@@ -179,7 +179,7 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
             {
                 Cell totCell = new Cell { Style = "cell-tot" };
                 totalRow.Cells.Add(totCell);
-                ColumnTag columnProps = columnConfig.GetTag<ColumnTag>();
+                ColumnTag columnTag = columnConfig.GetTag<ColumnTag>();
 
                 // Columns that do not compute this aggregate keep an empty cell with no formula,
                 // but still take a cell so the row stays aligned.
@@ -187,22 +187,22 @@ namespace Scada.Web.Plugins.ElasticReport.Model.Builder
                 {
                     // ColumnTag is passed where TotalData is expected, so it holds the running
                     // totals for the column.
-                    SetSumCellData(totCell, columnProps, columnProps.CnlProps, invarNum);
+                    SetSumCellData(totCell, columnTag, columnTag.CnlProps, invarNum);
                     totCell.Formula = colFormula;
                 }
                 else if (aggregateFunc == AggregateFunc.Avg && columnConfig.AggrOptions.CalcAvg)
                 {
-                    SetAvgCellData(totCell, columnProps, columnProps.CnlProps, invarNum);
+                    SetAvgCellData(totCell, columnTag, columnTag.CnlProps, invarNum);
                     totCell.Formula = colFormula;
                 }
                 else if (aggregateFunc == AggregateFunc.Min && columnConfig.AggrOptions.CalcMin)
                 {
-                    SetMinCellData(totCell, columnProps, columnProps.CnlProps, invarNum);
+                    SetMinCellData(totCell, columnTag, columnTag.CnlProps, invarNum);
                     totCell.Formula = colFormula;
                 }
                 else if (aggregateFunc == AggregateFunc.Max && columnConfig.AggrOptions.CalcMax)
                 {
-                    SetMaxCellData(totCell, columnProps, columnProps.CnlProps, invarNum);
+                    SetMaxCellData(totCell, columnTag, columnTag.CnlProps, invarNum);
                     totCell.Formula = colFormula;
                 }
             }
