@@ -231,9 +231,9 @@ namespace Scada.Web.Plugins.ElasticReport
             if (sectionModel.SubheadingVisible)
                 AppendSubheading(table, sectionModel.Subheading);
 
-            foreach (Model.Document.Row rowObj in sectionModel.Table.Rows)
+            foreach (Model.Document.Row rowModel in sectionModel.Table.Rows)
             {
-                AppendRow(table, rowObj);
+                AppendRow(table, rowModel);
             }
         }
 
@@ -256,9 +256,9 @@ namespace Scada.Web.Plugins.ElasticReport
             Row row = CreateRow(rowModel.Style);
             table.AppendRow(row);
 
-            foreach (Model.Document.Cell cellObj in rowModel.Cells)
+            foreach (Model.Document.Cell cellModel in rowModel.Cells)
             {
-                AppendCell(row, cellObj);
+                AppendCell(row, cellModel);
             }
         }
 
